@@ -552,17 +552,23 @@ namespace MDSM22_Monitor
             cmbSeatBeltSound.Size = new Size(130, 25);
             grpSeatBelt.Controls.Add(cmbSeatBeltSound);
 
+            // The driver side has its own panel, so that choosing it does not uncheck km or mile.
+            Panel pnlDriverSide = new Panel();
+            pnlDriverSide.Location = new Point(200, 25);
+            pnlDriverSide.Size = new Size(250, 20);
+            grpSeatBelt.Controls.Add(pnlDriverSide);
+
             radDriverLeft = new RadioButton();
             radDriverLeft.Text = "נהג משמאל";
-            radDriverLeft.Location = new Point(330, 25);
+            radDriverLeft.Location = new Point(130, 0);
             radDriverLeft.Size = new Size(120, 20);
-            grpSeatBelt.Controls.Add(radDriverLeft);
+            pnlDriverSide.Controls.Add(radDriverLeft);
 
             radDriverRight = new RadioButton();
             radDriverRight.Text = "נהג מימין";
-            radDriverRight.Location = new Point(200, 25);
+            radDriverRight.Location = new Point(0, 0);
             radDriverRight.Size = new Size(120, 20);
-            grpSeatBelt.Controls.Add(radDriverRight);
+            pnlDriverSide.Controls.Add(radDriverRight);
 
             tab.Controls.Add(grpSeatBelt);
             yPos += 130;
@@ -739,17 +745,24 @@ namespace MDSM22_Monitor
             chkTestMode.Size = new Size(160, 20);
             grpMisc.Controls.Add(chkTestMode);
 
+            // Snapshot and video have their own panel, so that choosing one does not uncheck NTSC
+            // or PAL.
+            Panel pnlRecordMode = new Panel();
+            pnlRecordMode.Location = new Point(430, 180);
+            pnlRecordMode.Size = new Size(350, 20);
+            grpMisc.Controls.Add(pnlRecordMode);
+
             radSnapshot = new RadioButton();
             radSnapshot.Text = "Snapshot";
-            radSnapshot.Location = new Point(600, 180);
+            radSnapshot.Location = new Point(170, 0);
             radSnapshot.Size = new Size(180, 20);
-            grpMisc.Controls.Add(radSnapshot);
+            pnlRecordMode.Controls.Add(radSnapshot);
 
             radVideo = new RadioButton();
             radVideo.Text = "Video";
-            radVideo.Location = new Point(430, 180);
+            radVideo.Location = new Point(0, 0);
             radVideo.Size = new Size(160, 20);
-            grpMisc.Controls.Add(radVideo);
+            pnlRecordMode.Controls.Add(radVideo);
 
             chkTimeout = new CheckBox();
             chkTimeout.Text = "Timeout";
