@@ -41,7 +41,8 @@ namespace MDSM22_Monitor
 
             int dataSize = Math.Max(0, buffer[3] - 0x30);
             byte[] frame = TakeFrame(buffer, dataSize + 6);
-            if (frame == null || !IsValid(frame))
+            // A basic frame too short for its fields is framed and removed like a bad one.
+            if (frame == null || !IsValid(frame) || (frame[2] == BasicType && dataSize < 30))
             {
                 return frame;
             }

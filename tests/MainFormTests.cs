@@ -143,5 +143,13 @@ namespace MDSM22_Monitor.Tests
             Assert.Equal("-", Text("lblSpeed"));
             Assert.Equal(7, Get<List<byte>>(form, "receiveBuffer").Count);
         }
+        [Fact]
+        public void BasicFrameTooShortForItsFieldsIsRemovedAndIgnored()
+        {
+            Feed(Frame(0x41, 72));
+
+            Assert.Equal("-", Text("lblSpeed"));
+            Assert.Empty(Get<List<byte>>(form, "receiveBuffer"));
+        }
     }
 }
