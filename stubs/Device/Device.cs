@@ -140,12 +140,12 @@ namespace MDSM22_Monitor.Stubs
                 buffer.AddRange(chunk.Take(count));
                 while (buffer.Count >= 4)
                 {
-                    int length = buffer[0] == 0x5B ? Math.Max(0, buffer[3] - 0x30) + 6 : 4;
                     if (buffer[0] != 0x5A && buffer[0] != 0x1A && buffer[0] != 0x5B)
                     {
                         buffer.RemoveAt(0);
                         continue;
                     }
+                    int length = buffer[0] == 0x5B ? Math.Max(0, buffer[3] - 0x30) + 6 : 4;
                     if (buffer.Count < length)
                     {
                         break;
@@ -175,12 +175,13 @@ namespace MDSM22_Monitor.Stubs
                     SendPart(sentPart + 1);
                 }
             }
-            else if (frame[2] == 0x53 && frame.Length == 32 && (frame.Take(31).Sum(b => b) & 0xFF) != 0)
-            {
-                Print("received settings with a bad checksum, not answered", frame);
-            }
             else if (frame[2] == 0x53 && frame.Length == 32)
             {
+                if ((frame.Take(31).Sum(b => b) & 0xFF) != 0)
+                {
+                    Print("received settings with a bad checksum, not answered", frame);
+                    return;
+                }
                 Print("received settings", frame);
                 byte[] settings = frame.Skip(4).Take(26).ToArray();
                 Console.WriteLine("settings bytes: " + BitConverter.ToString(settings).Replace("-", " "));
