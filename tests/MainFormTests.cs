@@ -143,6 +143,7 @@ namespace MDSM22_Monitor.Tests
             Assert.Equal("-", Text("lblSpeed"));
             Assert.Equal(7, Get<List<byte>>(form, "receiveBuffer").Count);
         }
+
         [Fact]
         public void BasicFrameTooShortForItsFieldsIsRemovedAndIgnored()
         {

@@ -38,6 +38,8 @@ namespace MDSM22_Monitor.Tests
             device.Dispose();
             socat.Kill();
             socat.WaitForExit();
+            File.Delete(PortName);
+            File.Delete("/tmp/mdsm22-test-device");
         }
 
         private byte[] ReadAtDevice(int count)

@@ -1,5 +1,6 @@
 // Stand-in for the MDSM-22 camera itself, not a model of its firmware: a console program on one end
-// of a pseudo-terminal pair that follows ../shared/protocol.md. Every second it sends a basic data
+// of a pseudo-terminal pair that follows the wire format summed up at the top of
+// src/MDSM22Protocol.cs. Every second it sends a basic data
 // frame from its options and its clock (and an extension frame with --extension); it sends a
 // snapshot in parts on request, each part after the ACK of the one before; it prints a settings
 // frame and sends the same settings back as its report. It prints each frame it sends and receives.
