@@ -17,16 +17,17 @@ namespace MDSM22_Monitor.Tests
     public class PortTests : FormTest
     {
         private const string PortName = "/dev/ttyUSB-MDSM22-test";
-        private readonly Process socat = Process.Start("socat", $"pty,raw,echo=0,link={PortName} pty,raw,echo=0,link=/tmp/mdsm22-test-device");
+        private const string DeviceEnd = "/tmp/mdsm22-test-device";
+        private readonly Process socat = Process.Start("socat", $"pty,raw,echo=0,link={PortName} pty,raw,echo=0,link={DeviceEnd}");
         private readonly FileStream device;
 
         public PortTests()
         {
-            for (int i = 0; i < 50 && !(File.Exists(PortName) && File.Exists("/tmp/mdsm22-test-device")); i++)
+            for (int i = 0; i < 50 && !(File.Exists(PortName) && File.Exists(DeviceEnd)); i++)
             {
                 Thread.Sleep(100);
             }
-            device = new FileStream("/tmp/mdsm22-test-device", FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+            device = new FileStream(DeviceEnd, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             Call("btnRefreshPorts_Click", null, EventArgs.Empty);
             Get<ComboBox>(form, "cmbPort").SelectedItem = PortName;
             Call("btnConnect_Click", null, EventArgs.Empty);
@@ -39,7 +40,7 @@ namespace MDSM22_Monitor.Tests
             socat.Kill();
             socat.WaitForExit();
             File.Delete(PortName);
-            File.Delete("/tmp/mdsm22-test-device");
+            File.Delete(DeviceEnd);
         }
 
         private byte[] ReadAtDevice(int count)
