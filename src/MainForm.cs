@@ -396,6 +396,13 @@ namespace MDSM22_Monitor
                 progressSnapshot.Value = packet.CurrentPackageNumber;
                 lblSnapshotProgress.Text = $"מקבל תמונה: {packet.CurrentPackageNumber}/{packet.TotalPackages}";
 
+                // Part 1 begins a new snapshot, so bytes left by a failed or interrupted one are
+                // dropped.
+                if (packet.CurrentPackageNumber == 1)
+                {
+                    currentImageStream = new MemoryStream();
+                }
+
                 // הוספת נתוני התמונה לזרם
                 currentImageStream.Write(packet.ImageData, 0, packet.ImageData.Length);
 
@@ -430,7 +437,7 @@ namespace MDSM22_Monitor
 
         /// <summary>
         /// On success, the image and all progress state are reset for the next snapshot. If
-        /// decoding fails, the stream is kept and the next parts are appended to it.
+        /// decoding fails, the stream is kept until part 1 of the next snapshot replaces it.
         /// </summary>
         private void DisplaySnapshot()
         {
@@ -440,6 +447,7 @@ namespace MDSM22_Monitor
                 // first. The stream is not disposed here because the Image may still read from it.
                 currentImageStream.Position = 0;
                 Image img = Image.FromStream(currentImageStream);
+                pictureBox.Image?.Dispose();
                 pictureBox.Image = img;
 
                 // איפוס לקבלת תמונה חדשה

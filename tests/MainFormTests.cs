@@ -66,6 +66,8 @@ namespace MDSM22_Monitor.Tests
             }
             int partSize = jpeg.Length / 3 + 1;
             Feed(Basic(0, "Dana"));
+            // An interrupted transfer: its part 1 must not stay before the next snapshot's bytes.
+            Feed(Part(1, 3, jpeg.Length, jpeg.Take(partSize).ToArray()));
 
             for (int i = 0; i < 3; i++)
             {

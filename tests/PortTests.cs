@@ -97,6 +97,8 @@ namespace MDSM22_Monitor.Tests
                 {
                     timer.Stop();
                     Get<NumericUpDown>(dialog, "numVolume").Value = 4;
+                    Get<RadioButton>(dialog, "radMile").Checked = true;
+                    Get<RadioButton>(dialog, "radDriverLeft").Checked = true;
                     Get<Button>(dialog, "btnOK").PerformClick();
                 }
             };
@@ -105,7 +107,7 @@ namespace MDSM22_Monitor.Tests
 
             byte[] frame = ReadAtDevice(32);
             DateTime now = DateTime.Now;
-            Assert.Equal(new byte[] { 0x5B, 0x79, 0x53, 0x4A, 0x39, 0x39, 0x39, 0x39, 0x29, 0x02, 0x04, 0x0A, 0x13, 0x02, 0x01, 0x00,
+            Assert.Equal(new byte[] { 0x5B, 0x79, 0x53, 0x4A, 0x39, 0x39, 0x39, 0x39, 0x29, 0x13, 0x04, 0x0A, 0x13, 0x02, 0x01, 0x00,
                 (byte)now.Year, (byte)(now.Year >> 8), (byte)now.Month, (byte)now.Day }, frame.Take(20));
             Assert.Equal(new byte[] { 0x03, 0x00, 10, 10, 10, 10, 10 }, frame.Skip(23).Take(7));
             Assert.Equal(0, frame.Take(31).Sum(b => b) & 0xFF);
