@@ -179,9 +179,6 @@ namespace MDSM22_Monitor
                 byte[] buffer = new byte[bytesToRead];
                 serialPort.Read(buffer, 0, bytesToRead);
 
-                // הצגת הנתונים שהתקבלו (לניפוי)
-                string receivedHex = BitConverter.ToString(buffer).Replace("-", " ");
-
                 // הודעת LOG - נתונים התקבלו
                 int oldBufferSize = receiveBuffer.Count;
                 int newBufferSize = oldBufferSize + bytesToRead;
@@ -241,13 +238,9 @@ namespace MDSM22_Monitor
                 }
 
                 // Find valid packet start
-                int packetStart = -1;
-
                 // Check for Basic packet (starts with '[')
                 if (receiveBuffer.Count > 0 && receiveBuffer[0] == 0x5B)
                 {
-                    packetStart = 0;
-
                     this.BeginInvoke(new Action(() =>
                     {
                         AddLog($"✅ מצאתי Basic STX (0x5B)");
@@ -279,8 +272,6 @@ namespace MDSM22_Monitor
                 // Check for Snapshot packet (starts with 'Z')
                 else if (receiveBuffer.Count > 0 && receiveBuffer[0] == 0x5A)
                 {
-                    packetStart = 0;
-
                     this.BeginInvoke(new Action(() =>
                     {
                         AddLog($"✅ מצאתי Snapshot STX (0x5A) - בבאפר {receiveBuffer.Count} bytes");
