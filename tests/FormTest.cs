@@ -11,7 +11,7 @@ using Xunit;
 namespace MDSM22_Monitor.Tests
 {
     /// <summary>
-    /// Drives MainForm as the program joins it: bytes go into its receive buffer and through
+    /// Drives MainForm as the program wires it: bytes go into its receive buffer and through
     /// ProcessBuffer, and what BeginInvoke queued runs on Application.DoEvents.
     /// </summary>
     public abstract class FormTest : IDisposable

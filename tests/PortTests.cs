@@ -11,7 +11,7 @@ using Xunit;
 namespace MDSM22_Monitor.Tests
 {
     /// <summary>
-    /// The jobs that need an open port: a socat pty pair stands in for the cable, the monitor's end
+    /// The features that need an open port: a socat pty pair stands in for the cable, the monitor's end
     /// listed as a /dev/ttyUSB port, and the test reads what reaches the device's end.
     /// </summary>
     public class PortTests : FormTest
